@@ -1,0 +1,7 @@
+namespace Diplom.Interfaces
+{
+    interface ILoaded
+    {
+        void Loaded();
+    }
+}
