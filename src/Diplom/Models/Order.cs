@@ -135,7 +135,7 @@ namespace Diplom.Models
             {
                 using (var httpClient = new HttpClient())
                 {
-                    var uri = $"https://orders-api.example/api/Orders/{order.ID}";
+                    var uri = $"{System.Configuration.ConfigurationManager.AppSettings["ApiUrl"]}Orders/{order.ID}";
                     var json = Newtonsoft.Json.JsonConvert.SerializeObject(order);
                     var stringContent = new StringContent(json, Encoding.UTF8, "application/json");
                     using (var response = await httpClient.PutAsync(uri, stringContent))

@@ -95,7 +95,7 @@ namespace Diplom.ViewModels
         private static async Task<ObservableCollection<Order>> GetOrders()
         {
             var httpClient = new HttpClient();
-            const string url = "https://orders-api.example/api/Orders";
+            string url = System.Configuration.ConfigurationManager.AppSettings["ApiUrl"] + "Orders";
             HttpResponseMessage response = await httpClient.GetAsync(url);
             var apiResponse = await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
             var ShipmentOperation = JsonConvert.DeserializeObject<ObservableCollection<Order>>(apiResponse);

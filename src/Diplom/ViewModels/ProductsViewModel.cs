@@ -112,7 +112,7 @@ namespace Diplom.ViewModels
             {
                 using (var httpClient = new HttpClient())
                 {
-                    var uri = $"https://orders-api.example/api/Products";
+                    var uri = $"{System.Configuration.ConfigurationManager.AppSettings["ApiUrl"]}Products";
                     var json = JsonConvert.SerializeObject(operation);
                     var stringContent = new StringContent(json, Encoding.UTF8, "application/json");
                     using (var response = await httpClient.PostAsync(uri, stringContent))
