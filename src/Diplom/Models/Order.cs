@@ -82,7 +82,7 @@ namespace Diplom.Models
             set
             {
                 _statusID = value;
-                Status = (Status)value;
+                _status = (Status)value;
                 NotifyPropertyChanged();
             }
         }
