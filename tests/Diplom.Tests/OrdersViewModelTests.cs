@@ -2,7 +2,7 @@ using Diplom.Models;
 using Diplom.ViewModels;
 using Newtonsoft.Json.Linq;
 using System;
-using System.Collections.ObjectModel;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -13,6 +13,10 @@ namespace Diplom.Tests
 {
     public class OrdersViewModelTests : IClassFixture<StubServer>
     {
+        private readonly StubServer _server;
+
+        public OrdersViewModelTests(StubServer server) => _server = server;
+
         [Fact]
         public void LoadedRefreshesOrdersAndAChangedStatusIsKeptWithTheRestOfTheOrder()
         {
@@ -23,12 +27,31 @@ namespace Diplom.Tests
             Assert.Equal("Чайник", order.OrderContents.Single().ProductName);
 
             order.Status = Status.Ready;
-            // The first refresh after the change reads what the PUT stored; the next one, what that reading left.
-            var later = NextRefresh(viewModel, NextRefresh(viewModel, viewModel.Orders)).Single(o => o.ID == 1);
-            Assert.Equal(Status.Ready, later.Status);
-            Assert.Equal(order.Date, later.Date);
-            Assert.Equal(150.50m, later.Total);
-            Assert.Equal(2, later.OrderContents.Single().Quantity);
+            var reader = new OrdersViewModel();
+            reader.Loaded();
+            var stored = WaitFor(() => reader.Orders.FirstOrDefault(o => o.ID == 1 && o.Status == Status.Ready));
+            Assert.Equal(order.Date, stored.Date);
+            Assert.Equal(150.50m, stored.Total);
+            Assert.Equal(2, stored.OrderContents.Single().Quantity);
+            // Reading the orders sends nothing back, so the next refresh reads the same and keeps the list shown.
+            var shown = reader.Orders;
+            Thread.Sleep(6000);
+            Assert.Same(shown, reader.Orders);
+            var api = ConfigurationManager.AppSettings["ApiUrl"];
+            // The change of status is the only order sent: orders that are made or read send none.
+            var log = WaitFor(() => { lock (_server.Log) { var text = _server.Log.ToString(); return text.Contains($"PUT {api}Orders/1 ") ? text : null; } });
+            Assert.DoesNotContain($"PUT {api}Orders/0 ", log);
+        }
+
+        [Fact]
+        public void LoadedGoesOnRefreshingAfterTheApiWasUnreachable()
+        {
+            _server.Stop();
+            var viewModel = new OrdersViewModel();
+            viewModel.Loaded();
+            Thread.Sleep(1000);
+            _server.Start();
+            WaitFor(() => viewModel.Orders.Count > 0 ? viewModel.Orders : null);
         }
 
         [Fact]
@@ -76,9 +99,6 @@ namespace Diplom.Tests
             };
             timer.Start();
         }
-
-        private static ObservableCollection<Order> NextRefresh(OrdersViewModel viewModel, ObservableCollection<Order> shown) =>
-            WaitFor(() => viewModel.Orders != shown ? viewModel.Orders : null);
 
         private static T WaitFor<T>(Func<T> find) where T : class
         {

@@ -18,7 +18,7 @@ namespace Diplom.Models
     {
         public Order()
         {
-            Status = Status.Created;
+            StatusID = (int)Status.Created;
         }
         public int ID
         {

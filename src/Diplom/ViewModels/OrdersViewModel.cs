@@ -82,10 +82,14 @@ namespace Diplom.ViewModels
             {
                 while (true)
                 {
-                    var result=await GetOrders();
-                    if(!result.Equals(Orders))
-                    { Orders = result; }
-                    
+                    try
+                    {
+                        var result=await GetOrders();
+                        if(JsonConvert.SerializeObject(result) != JsonConvert.SerializeObject(Orders))
+                        { Orders = result; }
+                    }
+                    catch (HttpRequestException) { }
+                    catch (TaskCanceledException) { }
                     
                     await Task.Delay(5000);
                 }
