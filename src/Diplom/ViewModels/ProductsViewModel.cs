@@ -53,8 +53,8 @@ namespace Diplom.ViewModels
                 return _addProduct ?? (_addProduct = new DelegateCommand(async obj =>
                 {
                     if(Image != null) {
-                        await ProductInsert(new Product { Name = Name, Price = Price, QuantityAvailable = QuantityAvailable, Image = ImageToByteArray(Image), ID = 0 });
-                        Close?.Invoke();
+                        if (await ProductInsert(new Product { Name = Name, Price = Price, QuantityAvailable = QuantityAvailable, Image = ImageToByteArray(Image), ID = 0 }) != null)
+                        { Close?.Invoke(); }
                     }
                 }));
             }
@@ -117,7 +117,7 @@ namespace Diplom.ViewModels
                     var stringContent = new StringContent(json, Encoding.UTF8, "application/json");
                     using (var response = await httpClient.PostAsync(uri, stringContent))
                     {
-                        var apiResponse = await response.Content.ReadAsStringAsync();
+                        var apiResponse = await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                         var ShipmentOperation = JsonConvert.DeserializeObject<Product>(apiResponse);
                         return ShipmentOperation;
                     }
