@@ -141,8 +141,7 @@ namespace Diplom.Models
                     using (var response = await httpClient.PutAsync(uri, stringContent))
                     {
                         var apiResponse = await response.Content.ReadAsStringAsync();
-                        var ShipmentOperation = Newtonsoft.Json.JsonConvert.DeserializeObject<Order>(apiResponse);
-                        return ShipmentOperation;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<Order>(apiResponse);
                     }
                 }
             }

@@ -102,8 +102,7 @@ namespace Diplom.ViewModels
             string url = System.Configuration.ConfigurationManager.AppSettings["ApiUrl"] + "Orders";
             HttpResponseMessage response = await httpClient.GetAsync(url);
             var apiResponse = await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
-            var ShipmentOperation = JsonConvert.DeserializeObject<ObservableCollection<Order>>(apiResponse);
-            return ShipmentOperation;
+            return JsonConvert.DeserializeObject<ObservableCollection<Order>>(apiResponse);
         }
 
 

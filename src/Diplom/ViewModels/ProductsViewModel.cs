@@ -118,8 +118,7 @@ namespace Diplom.ViewModels
                     using (var response = await httpClient.PostAsync(uri, stringContent))
                     {
                         var apiResponse = await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
-                        var ShipmentOperation = JsonConvert.DeserializeObject<Product>(apiResponse);
-                        return ShipmentOperation;
+                        return JsonConvert.DeserializeObject<Product>(apiResponse);
                     }
                 }
             }
