@@ -53,7 +53,7 @@ namespace Diplom.ViewModels
                 return _addProduct ?? (_addProduct = new DelegateCommand(async obj =>
                 {
                     if(Image != null) {
-                        if (await ProductInsert(new Product { Name = Name, Price = Price, QuantityAvailable = QuantityAvailable, Image = ImageToByteArray(Image), ID = 0 }) != null)
+                        if (await ProductInsert(new Product { Name = Name, Price = Price, QuantityAvailable = QuantityAvailable, Image = ImageToBase64(Image), ID = 0 }) != null)
                         { Close?.Invoke(); }
                     }
                 }));
@@ -106,14 +106,14 @@ namespace Diplom.ViewModels
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        public static async Task<Product> ProductInsert(Product operation)
+        public static async Task<Product> ProductInsert(Product product)
         {
             try
             {
                 using (var httpClient = new HttpClient())
                 {
                     var uri = $"{System.Configuration.ConfigurationManager.AppSettings["ApiUrl"]}Products";
-                    var json = JsonConvert.SerializeObject(operation);
+                    var json = JsonConvert.SerializeObject(product);
                     var stringContent = new StringContent(json, Encoding.UTF8, "application/json");
                     using (var response = await httpClient.PostAsync(uri, stringContent))
                     {
@@ -125,7 +125,7 @@ namespace Diplom.ViewModels
             catch { return null; }
         }
 
-        public string ImageToByteArray(BitmapImage imageIn)
+        public string ImageToBase64(BitmapImage imageIn)
         {
 
             JpegBitmapEncoder encoder = new JpegBitmapEncoder();
@@ -134,8 +134,7 @@ namespace Diplom.ViewModels
             {
                 encoder.Save(ms);
 
-                var product = ms.ToArray();
-                return Convert.ToBase64String(product);
+                return Convert.ToBase64String(ms.ToArray());
             }
         }
     }
