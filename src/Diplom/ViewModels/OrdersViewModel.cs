@@ -111,19 +111,19 @@ namespace Diplom.ViewModels
             List<Order> orders = new List<Order>();   
            foreach(var order in ordersViewModel.Orders)
            {
-                foreach (var product in order.OrderContents)
+                foreach (var content in order.OrderContents)
                 {
-                    product.Product.Image = null;
+                    content.Product.Image = null;
                      
                 }
                 orders.Add(order);
             } 
-            var folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog
+            var folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog
             {
                 RootFolder = Environment.SpecialFolder.MyComputer,
                 Description = "Куда сохранить?"
             };
-            var result = folderBrowserDialog1.ShowDialog();
+            var result = folderBrowserDialog.ShowDialog();
             switch (result)
             {
 
@@ -132,12 +132,12 @@ namespace Diplom.ViewModels
                 case System.Windows.Forms.DialogResult.Cancel:
                     break;
                 default:
-                    using (var fs = new FileStream($"{folderBrowserDialog1.SelectedPath}\\{DateTime.Now:dd-MM-yyyy hh_mm_ss}.csv", FileMode.Create))
+                    using (var fs = new FileStream($"{folderBrowserDialog.SelectedPath}\\{DateTime.Now:dd-MM-yyyy hh_mm_ss}.csv", FileMode.Create))
                     {
                         using (var writer = new StreamWriter(fs, Encoding.UTF8))
                         {
-                            orders.Select(x => JsonConvert.SerializeObject(x)).ToList().ForEach(userLine => {
-                                writer.Write(userLine + writer.NewLine);
+                            orders.Select(x => JsonConvert.SerializeObject(x)).ToList().ForEach(orderLine => {
+                                writer.Write(orderLine + writer.NewLine);
                             });
                         }
                     }
